@@ -8,6 +8,11 @@ namespace Quatevia.ControlFiness
     public static class CtrlFConstantes
     {
         /// <summary>
+        /// Value of an open field of activity in the referential.
+        /// </summary>
+        public const string C_FINESS_ENABLED = "1";
+
+        /// <summary>
         /// Offsets are start positions in the store and must match it exactly; changing one without
         /// the store returns a different or broken text.
         /// </summary>
