@@ -43,7 +43,7 @@ namespace Quatevia.Exemple
                 Rsa225 rsa = Rsa225.ParseLigneRSA(finessGeo, ligne);
                 if (rsa == null)
                 {
-                    lignesRejetees.Rows.Add(numero, ligne.Length > 60 ? ligne.Substring(0, 60) + "..." : ligne);
+                    lignesRejetees.Rows.Add(numero, ligne.Trim().Length > 60 ? ligne.Trim().Substring(0, 60) + "..." : ligne.Trim());
                     continue;
                 }
                 premier = premier ?? rsa;
