@@ -43,7 +43,8 @@ namespace Quatevia.Exemple
                 Rsa225 rsa = Rsa225.ParseLigneRSA(finessGeo, ligne);
                 if (rsa == null)
                 {
-                    lignesRejetees.Rows.Add(numero, ligne.Trim().Length > 60 ? ligne.Trim().Substring(0, 60) + "..." : ligne.Trim());
+                    string texte = ligne.Trim();
+                    lignesRejetees.Rows.Add(numero, texte.Length > 60 ? texte.Substring(0, 60) + "..." : texte);
                     continue;
                 }
                 premier = premier ?? rsa;
