@@ -58,7 +58,7 @@ namespace Quatevia.ePMSI.ePmsiInfo
             {
                 foreach (ZipArchiveEntry entree in zip.Entries)
                 {
-                    if (entree.Name == "" || (ExtensionsFiltrees ?? new string[0]).Any(x => entree.Name.EndsWith(x, StringComparison.OrdinalIgnoreCase))) continue;
+                    if (entree.Name == "" || ExtensionsFiltrees.Any(x => entree.Name.EndsWith(x, StringComparison.OrdinalIgnoreCase))) continue;
                     string chemin = Path.Combine(RepertoireTmp, entree.Name);
                     entree.ExtractToFile(chemin, true);
                     if (chemin.EndsWith(".rsa", StringComparison.OrdinalIgnoreCase)) fichierRsa = chemin;
