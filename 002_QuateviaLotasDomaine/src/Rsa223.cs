@@ -226,9 +226,9 @@ namespace Quatevia.Lotas.Domaine
             }
             for (int i = 0; i < rsaLu.NbActes; i++)
             {
-                // Within each 24-char act the first 9 characters are read; a last character of "4"
-                // marks anaesthesia.
-                rsaLu.SejourAnesth = ligneRSA.Substring(debutActes + (i * 24), 9).EndsWith("4");
+                // Within each 24-char act the first 11 characters are read (code, extension, phase,
+                // activity); an activity of "4" marks anaesthesia.
+                rsaLu.SejourAnesth = ligneRSA.Substring(debutActes + (i * 24), 11).EndsWith("4");
                 if (rsaLu.SejourAnesth) break;
             }
             // The CCAM code is the first 7 characters of each act, in upper case.

@@ -453,10 +453,6 @@ namespace Quatevia.Lotas.Domaine
                 #region Segment A
 
                 rsa.IndexRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
-                // A line whose index converts to 2254 is never parsed, and the method returns null
-                // at once.
-                if (UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10)) == 2254) return null; ;
-
                 rsa.GhmGenrsa = ligneRSA.Substring(41, 6).ToUpper();
 
                 rsa.NbRum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2));

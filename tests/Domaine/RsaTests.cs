@@ -66,10 +66,11 @@ namespace Quatevia.Tests.Domaine
         [Fact]
         public void Rsa223_DrapeauxAnesthesieUhcdHppEtPremiersJours()
         {
-            // Anaesthesia is the 9th character of an act; HPP comes from a unit's DR when no diagnosis has it;
+            // Anaesthesia is the activity, the 11th character of an act (after code, extension and phase);
+            // HPP comes from a unit's DR when no diagnosis has it;
             // UHCD needs a single unit; a first unit of 2 days keeps the second unit out of the *Prem2j flags.
-            Rsa223 un = Rsa223.ParseLigneRSA(new RsaLigne(1).Um(GEO, "A00", "O721", "0001", "07  ").Acte("HFMA00904").ToString());
-            Rsa223 deux = Rsa223.ParseLigneRSA(new RsaLigne(2).Um(GEO, "A00", "", "0002", "03  ").Um(AUTRE, "A00", "", "0000", "02  ").Da("O720").Acte("HFMA0090004").ToString());
+            Rsa223 un = Rsa223.ParseLigneRSA(new RsaLigne(1).Um(GEO, "A00", "O721", "0001", "07  ").Acte("HFMA0090004").ToString());
+            Rsa223 deux = Rsa223.ParseLigneRSA(new RsaLigne(2).Um(GEO, "A00", "", "0002", "03  ").Um(AUTRE, "A00", "", "0000", "02  ").Da("O720").Acte("HFMA0090401").ToString());
 
             Assert.True(un.SejourAnesth && un.SejourHPP && un.TopUHCD && un.ZsPrem2j);
             Assert.False(un.SejourAccouch);
@@ -126,14 +127,7 @@ namespace Quatevia.Tests.Domaine
             Assert.False(rsa.ReaPrem2j);
             Assert.Null(Dpa(format, GEO, ligne));
             Assert.Null(Dpa(format, AUTRE, Sejour("00").ToString()));
-        }
-
-        [Fact]
-        public void Rsa224_DpaEcarteLIndex2254()
-        {
-            string ligne = Sejour().Set(12, "0000002254").ToString();
-            Assert.Null(Rsa224.ParseLigneRSADPA(GEO, ligne));
-            Assert.NotNull(Rsa225.ParseLigneRSADPA(GEO, ligne));
+            Assert.Equal(2254, Dpa(format, AUTRE, Sejour("02").Set(12, "0000002254").ToString()).IndexRSA);
         }
 
         [Theory]
