@@ -58,7 +58,7 @@ namespace Quatevia.Tests.LotasBase
 
         private void ReponseEpmsi(string nomArchive, string signature, string region = "true")
         {
-            File.WriteAllText(Path.Combine(plateforme, "750000010.2023.12.txt"), "NOM_ARCHIVE=" + nomArchive + "\nSIGNATURE=" + signature + "\nVALIDATION=region_validated:" + region + "\n");
+            File.WriteAllText(Path.Combine(plateforme, "750000010.2023.12.txt"), "NOM_ARCHIVE=" + nomArchive + "\nSIGNATURE=" + signature + "\n" + (region == null ? "" : "VALIDATION=region_validated:" + region + "\n"));
         }
 
         /// <summary>A pair NOM.&lt;suffixe&gt;.in.zip / .out.zip in the backup folder; gives the SHA-1 of the .in.zip.</summary>
@@ -170,8 +170,11 @@ namespace Quatevia.Tests.LotasBase
             ImporterSrv srv = new ImporterSrv { RepTrav = travail };
             Func<string, string> recuperer = dossier => srv.RecupereFichierValiderEPmsi("750000010", 2023, 12, Statut.dgf, "mco", dossier);
 
+            string nonValidee = "Erreur: l' « archive PMSI : NOM.*.zip » qui correspond à la dernière transmission e-PMSI, n'est pas validé par la région";
             ReponseEpmsi("NOM", signature, "false");
-            Assert.Equal("Erreur: l' « archive PMSI : NOM.*.zip » qui correspond à la dernière transmission e-PMSI, n'est pas validé par la région", recuperer(sauvegarde));
+            Assert.Equal(nonValidee, recuperer(sauvegarde));
+            ReponseEpmsi("NOM", signature, null);
+            Assert.Equal(nonValidee, recuperer(sauvegarde));
             ReponseEpmsi("NOM", signature);
             Assert.Equal("Erreur: Vous devez sélectionner le répertoire de vos « archives PMSI » ", recuperer(""));
             ReponseEpmsi("AUTRE", signature);

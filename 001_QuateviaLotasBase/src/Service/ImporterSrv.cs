@@ -140,7 +140,8 @@ namespace Quatevia.LotasBase.Service
                 else
                     _nomArchivePMSI = "KO";//info de la plateforme pas obtenue
 
-                _region_validated = string.Empty;
+                // With no entry carrying the flag this stays "false": not validated.
+                _region_validated = "false";
                 if (InfoPMSI != null)
                 {
                     
@@ -150,8 +151,6 @@ namespace Quatevia.LotasBase.Service
                         // entry decides, and any value with "true" in it gives "true".
                         if (entry.Value.ToString().Contains("region_validated"))
                         {
-                            // With no matching entry this stays empty, so reading Region_validated
-                            // will throw even after a successful load.
                             _region_validated = entry.Value.ToString().Contains("true") ? "true" : "false";
                         }
                     }                    
@@ -242,7 +241,7 @@ namespace Quatevia.LotasBase.Service
                     else if (ex.CodeErreur == EPmsiInfoException.CodErreur.AucunFichierDansRepertoire ||
                         ex.CodeErreur == EPmsiInfoException.CodErreur.PlusieursFichiersDansLeRepertoire)
                     {
-                        if (NomArchivePMSI != string.Empty)
+                        if (NomArchivePMSI != "KO")
                         {
                             retour = "Erreur: Le dossier indiqué ne comporte pas l' « archive PMSI » qui correspond à la dernière transmission e-PMSI : " + NomArchivePMSI + ".*.zip";
                         }
