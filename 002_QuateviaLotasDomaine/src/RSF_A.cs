@@ -90,7 +90,7 @@ namespace Quatevia.Lotas.Domaine
                         NoFacture = o.Substring(50, 9),
                         NoSecu = o.Substring(32, 13),
                         DateNaissance = dtNaissance,                       
-                        Age = dtNaissance != UtilsLoTas.UtilsLoTas.DATE_FIN_DEFAUT && dtDebut != UtilsLoTas.UtilsLoTas.DATE_DEB_DEFAUT ? CalculateAge(dtNaissance, DateTime.Now) : -1,                        
+                        Age = dtNaissance != UtilsLoTas.UtilsLoTas.DATE_FIN_DEFAUT && dtDebut != UtilsLoTas.UtilsLoTas.DATE_DEB_DEFAUT ? CalculateAge(dtNaissance, dtDebut) : -1,                        
                         Sexe = o.Substring(30, 1) == "1" || o.Substring(30, 1).ToUpper() == "M" ? "M" : "F",
                         DateDebut = dtDebut,
                         DateFin = dtFin

@@ -29,7 +29,7 @@ namespace Quatevia.Tests.Domaine
 
             Assert.Equal(new object[] { "750000011", "FACT00001", "1234567890123", "M", new DateTime(1980, 6, 15), new DateTime(2023, 3, 5) },
                 new object[] { a.Finess, a.NoFacture, a.NoSecu, a.Sexe, a.DateNaissance, a.DateFin });
-            Assert.True(a.Age > 40);
+            Assert.Equal(42, a.Age);
             Assert.Equal(new object[] { "GHS", 2, "6523", new DateTime(2023, 3, 1), UtilsLoTas.DATE_FIN_DEFAUT },
                 new object[] { b.CodeActe, b.Quantite, b.NoGhs, b.DateDebut, b.DateFin });
             Assert.True(a.Equals(RSF_A.Parse(ligneA)));
