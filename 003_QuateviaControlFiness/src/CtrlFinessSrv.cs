@@ -421,12 +421,13 @@ namespace Quatevia.ControlFiness
                             finessRef.Psy = lstElts[9];
                             break;
 
+                        // Any other field count (a header, a short line) is skipped.
                         default:
-                            break;
+                            continue;
 
                     }
-                    // The list is created on the first line only. For an empty file it stays null,
-                    // and LstFinessReferentiel returns null.
+                    // The list is created on the first line kept only. For a file with none it stays
+                    // null, and LstFinessReferentiel returns null.
                     if (lstFinessReferentiel == null) lstFinessReferentiel = new List<CtrlFiness>();
                     lstFinessReferentiel.Add(finessRef);
                 }

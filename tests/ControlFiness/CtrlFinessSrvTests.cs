@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Quatevia.ControlFiness;
@@ -39,6 +40,7 @@ namespace Quatevia.Tests.ControlFiness
                 new[] { onze.Finesspmsi, onze.NoFinessJur, onze.NoFinessEta, onze.RaiSocEt, onze.Mco, onze.Mco_Ace, onze.Mco_Smur, onze.Ssr, onze.Had, onze.Psy, onze.IdRes, onze.Niveau, onze.Annee });
             Assert.Equal(new[] { "920000022", "1", "0", "0", "0", "1", "0", "R11", "1", "2023" },
                 new[] { treize.Finesspmsi, treize.Mco, treize.Mco_Ace, treize.Mco_Smur, treize.Ssr, treize.Had, treize.Psy, treize.IdRes, treize.Niveau, treize.Annee });
+            Assert.Equal(new[] { "750000011", "920000022" }, new CtrlFinessSrv(Referentiel("750000011;750000010", ONZE, "750000011", TREIZE)).LstFinessReferentiel.Select(f => f.Finesspmsi));
         }
 
         [Fact]
