@@ -88,8 +88,8 @@ namespace Quatevia.Lotas.Domaine
         /// </summary>
         public static Rsa223 ParseLigneRSA(string ligneRSA)
         {
-            // Start of the variable part. Blocks follow in this order: nbins 2-char items,
-            // nbum_agrege 7-char items, nbum 60-char UM blocks, nbDas 6-char diagnoses, then acts
+            // Start of the variable part. Blocks follow in this order: nbumaut 2-char items,
+            // nbum_agrege 7-char items, nbrum 60-char UM blocks, nbda 6-char diagnoses, then acts
             // of 24 chars.
             int debutRSA = 238; //définition en tronc commun
 
@@ -99,7 +99,7 @@ namespace Quatevia.Lotas.Domaine
             rsaLu.GhmGenrsa = ligneRSA.Substring(41, 6).ToUpper();
             rsaLu.NbRum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2),0);
             // Same field as NbRum, kept separately because the offset sums below use it.
-            int nbum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2),0);
+            int nbrum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2),0);
             rsaLu.AgeEnAnnee = UtilsLoTas.ConvertInteger(ligneRSA.Substring(52, 3),0);
             // Only "1" gives "m"; any other value, blank included, gives "f".
             rsaLu.Sexe = (ligneRSA.Substring(58, 1) == "1") ? "m" : "f";
@@ -120,7 +120,7 @@ namespace Quatevia.Lotas.Domaine
             rsaLu.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? 1 : 0) != 0;
             rsaLu.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? 1 : 0) != 0;
             rsaLu.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? 1 : 0) != 0;
-            int nbins = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1),0);
+            int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1),0);
             int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1),0);
             rsaLu.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1),0);
             rsaLu.GHSSiNonPriseEnCompteDeInnovation = ligneRSA.Substring(133, 4);
@@ -141,11 +141,11 @@ namespace Quatevia.Lotas.Domaine
             // Keeps the original-case text of DR only when it starts with E66, otherwise empty;
             // the same value then starts ListDasOBE, marked with "*".
             rsaLu.DrOBE = ligneRSA.Substring(208, 6).ToUpper().StartsWith("E66") ? ligneRSA.Substring(208, 6) : "";
-            int nbDas = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4),0);
+            int nbda = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4),0);
 
             rsaLu.NbActes = UtilsLoTas.ConvertInteger(ligneRSA.Substring(218, 5),0);
             rsaLu.ListDasOBE = rsaLu.DrOBE != string.Empty ? rsaLu.DrOBE + "*;" : "";
-            int siPrem2j = 0;
+            int dureeCumulee = 0;
 
             rsaLu.MatPrem2j = rsaLu.GhmGenrsa.StartsWith("14");
             rsaLu.SejourMultirum = rsaLu.NbRum > 1;
@@ -158,23 +158,23 @@ namespace Quatevia.Lotas.Domaine
             rsaLu.ListDas = string.Empty;
             rsaLu.SejourAnesth = false;
 
-            // The +3 skips 3 characters after the DAS block. Example: nbum=2, nbum_agrege=1,
-            // nbins=0, nbDas=3 gives 120+7+0+18+238+3 = 386.
-            int debutActes = nbum * 60 + nbum_agrege * 7 + nbins * 2 + nbDas * 6 + debutRSA + 3;
+            // The +3 skips 3 characters after the DAS block. Example: nbrum=2, nbum_agrege=1,
+            // nbumaut=0, nbda=3 gives 120+7+0+18+238+3 = 386.
+            int debutActes = nbrum * 60 + nbum_agrege * 7 + nbumaut * 2 + nbda * 6 + debutRSA + 3;
             // DAS start, with no +3. Example with the same counts: 238+0+7+120 = 365.
-            int debutDas = debutRSA + nbins * 2 + nbum_agrege * 7 + nbum * 60;
+            int debutDas = debutRSA + nbumaut * 2 + nbum_agrege * 7 + nbrum * 60;
             for (int i = 0; i < rsaLu.NbRum; i++)
             {
                 // Within each 60-char UM block: DP at +14, DR at +20, two 4-char unit types at +40
                 // and +50, and a duration at +36.
-                rsaLu.DpRum += ligneRSA.Substring(debutRSA + 14 + nbum_agrege * 7 + nbins * 2 + i * 60, 6);
-                rsaLu.DrRum += ligneRSA.Substring(debutRSA + 20 + nbum_agrege * 7 + nbins * 2 + i * 60, 6);
-                rsaLu.TypeUm += ligneRSA.Substring(debutRSA + 40 + nbum_agrege * 7 + nbins * 2 + i * 60, 4) + ";";
-                rsaLu.TypeUm += ligneRSA.Substring(debutRSA + 50 + nbum_agrege * 7 + nbins * 2 + i * 60, 4) + ";";
+                rsaLu.DpRum += ligneRSA.Substring(debutRSA + 14 + nbum_agrege * 7 + nbumaut * 2 + i * 60, 6);
+                rsaLu.DrRum += ligneRSA.Substring(debutRSA + 20 + nbum_agrege * 7 + nbumaut * 2 + i * 60, 6);
+                rsaLu.TypeUm += ligneRSA.Substring(debutRSA + 40 + nbum_agrege * 7 + nbumaut * 2 + i * 60, 4) + ";";
+                rsaLu.TypeUm += ligneRSA.Substring(debutRSA + 50 + nbum_agrege * 7 + nbumaut * 2 + i * 60, 4) + ";";
                 // Only the first two UMs, and only while the durations summed so far are under 2,
                 // can set the *Prem2j flags. TypeUm builds up across UMs, so the check also sees
                 // earlier units.
-                if (siPrem2j < 2 && i < 2)
+                if (dureeCumulee < 2 && i < 2)
                 {
                     // Contains works on the whole ";"-joined string, so "01" also matches when
                     // those digits appear across or inside a 4-char code.
@@ -201,25 +201,25 @@ namespace Quatevia.Lotas.Domaine
                 }
                 // Added after the flag check, so a UM's own duration applies only from the next UM
                 // onward.
-                siPrem2j += UtilsLoTas.ConvertInteger(ligneRSA.Substring(debutRSA + 36 + nbum_agrege * 7 + nbins * 2 + i * 60, 4), 0);
+                dureeCumulee += UtilsLoTas.ConvertInteger(ligneRSA.Substring(debutRSA + 36 + nbum_agrege * 7 + nbumaut * 2 + i * 60, 4), 0);
             }
             // UHCD only for a single-UM stay whose unit types contain "07".
             rsaLu.TopUHCD = (rsaLu.NbRum == 1 && rsaLu.TypeUm.Contains("07"));
-            for (int i = 0; i < nbDas; i++)
+            for (int i = 0; i < nbda; i++)
             {
-                rsaLu.ListDas += ligneRSA.Substring(debutRSA + nbum * 60 + nbum_agrege * 7 + nbins * 2 + i * 6, 6) + ";";
-                if (ligneRSA.Substring(debutRSA + nbum * 60 + nbum_agrege * 7 + nbins * 2 + i * 6, 6).ToUpper().StartsWith("E66"))
+                rsaLu.ListDas += ligneRSA.Substring(debutRSA + nbrum * 60 + nbum_agrege * 7 + nbumaut * 2 + i * 6, 6) + ";";
+                if (ligneRSA.Substring(debutRSA + nbrum * 60 + nbum_agrege * 7 + nbumaut * 2 + i * 6, 6).ToUpper().StartsWith("E66"))
                 {
-                    rsaLu.ListDasOBE += ligneRSA.Substring(debutRSA + nbum * 60 + nbum_agrege * 7 + nbins * 2 + i * 6, 6) + ";";
+                    rsaLu.ListDasOBE += ligneRSA.Substring(debutRSA + nbrum * 60 + nbum_agrege * 7 + nbumaut * 2 + i * 6, 6) + ";";
                 }
             }
-            // Stops at the first match. With nbDas=0 the flag stays at its default false.
-            for (int i = 0; i < nbDas; i++)
+            // Stops at the first match. With nbda=0 the flag stays at its default false.
+            for (int i = 0; i < nbda; i++)
             {
                 rsaLu.SejourAccouch = ligneRSA.Substring(debutDas + i * 6, 6).StartsWith("Z37");
                 if (rsaLu.SejourAccouch) break;
             }
-            for (int i = 0; i < nbDas; i++)
+            for (int i = 0; i < nbda; i++)
             {
                 rsaLu.SejourHPP = ligneRSA.Substring(debutDas + i * 6, 6).StartsWith("O720") || ligneRSA.Substring(debutDas + i * 6, 6).StartsWith("O721");
                 if (rsaLu.SejourHPP) break;
@@ -273,8 +273,8 @@ namespace Quatevia.Lotas.Domaine
             // When no DAS matched, also checks each UM's DP (+14) and DR (+20) for O720/O721.
             if (!rsaLu.SejourHPP)
             {
-                int debutUMs = debutRSA + nbins * 2 + nbum_agrege * 7;
-                for (int i = 0; i < nbum; i++)
+                int debutUMs = debutRSA + nbumaut * 2 + nbum_agrege * 7;
+                for (int i = 0; i < nbrum; i++)
                 {
                     rsaLu.SejourHPP = ligneRSA.Substring(debutUMs + 14 + i * 60, 6).StartsWith("O720") || ligneRSA.Substring(debutUMs + 14 + i * 60, 6).StartsWith("O721") ||
                                     ligneRSA.Substring(debutUMs + 14 + 6 + i * 60, 6).StartsWith("O720") || ligneRSA.Substring(debutUMs + 14 + 6 + i * 60, 6).StartsWith("O721");

@@ -206,13 +206,13 @@ namespace Quatevia.Lotas.Domaine
                 rsa.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? true : false);
                 rsa.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? true : false);
                 rsa.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? true : false);
-                // nbDAS, nbum and nbDP are not stored. They only size the blocks that come before
-                // the unit, diagnosis and procedure areas, so each must be read before any offset
-                // is computed.
-                int nbDAS = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
+                // nbumaut, nbum_agrege and nbda are not stored. They only size the blocks that come
+                // before the unit, diagnosis and procedure areas, so each must be read before any
+                // offset is computed.
+                int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
                 // Each counted entry occupies 7 characters ahead of the unit blocks. That is why
-                // nbum * 7 appears in every variable offset.
-                int nbum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
+                // nbum_agrege * 7 appears in every variable offset.
+                int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 rsa.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));
                 rsa.GHSSiNonPriseEnCompteDeInnovation = ligneRSA.Substring(133, 4);
                 rsa.NbSupNN1 = UtilsLoTas.ConvertInteger(ligneRSA.Substring(161, 3));
@@ -228,7 +228,7 @@ namespace Quatevia.Lotas.Domaine
                 // lines can rely on string.Empty.
                 rsa.DrOBE = (ligneRSA.Substring(208, 6).ToUpper().StartsWith("E66")) ? ligneRSA.Substring(208, 6) : "";
 
-                int nbDP = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
+                int nbda = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
                 rsa.NbActes = UtilsLoTas.ConvertInteger(ligneRSA.Substring(218, 5));
                 // When DrOBE is set it is written first and marked with "*". The matching
                 // diagnosis codes found later are appended after it with plain ';' separators.
@@ -238,7 +238,7 @@ namespace Quatevia.Lotas.Domaine
 
                 // A running total of the 4-character field at unit offset +36. The first-two-days
                 // flags stop updating once it reaches 2.
-                int nbUM1 = 0;
+                int dureeCumulee = 0;
 
                 #region Segment B
                 // on verifie que le segement B a été correctement remplit contient le finess geo
@@ -254,31 +254,31 @@ namespace Quatevia.Lotas.Domaine
                 rsa.SejourAnesth = false;
                 rsa.SejRcp = false;
                 // Start of the procedure block. It comes after the header (238), the unit entries
-                // (7 each), the 2-character entries (nbDAS), the 60-character unit blocks and the
-                // 6-character diagnoses, plus 3 more characters. For example, nbrum 2, nbum 1,
-                // nbDAS 3 and nbDP 4 give 120 + 7 + 6 + 24 + 238 + 3 = 398.
-                int decalccam = nbrum * 60 + nbum * 7 + nbDAS * 2 + nbDP * 6 + decalsaut + 3;
+                // (7 each), the 2-character entries (nbumaut), the 60-character unit blocks and the
+                // 6-character diagnoses, plus 3 more characters. For example, nbrum 2, nbum_agrege 1,
+                // nbumaut 3 and nbda 4 give 120 + 7 + 6 + 24 + 238 + 3 = 398.
+                int decalccam = nbrum * 60 + nbum_agrege * 7 + nbumaut * 2 + nbda * 6 + decalsaut + 3;
                 // Start of the diagnosis block: the same sum without the diagnoses and the 3 extra
                 // characters. With the numbers above it is 238 + 6 + 7 + 120 = 371, which is
-                // decalccam - nbDP * 6 - 3.
-                int decaldiag = decalsaut + nbDAS * 2 + nbum * 7 + nbrum * 60;
+                // decalccam - nbda * 6 - 3.
+                int decaldiag = decalsaut + nbumaut * 2 + nbum_agrege * 7 + nbrum * 60;
                 rsa.DpRum = string.Empty;
-                // Unit block i starts at 238 + nbum * 7 + nbDAS * 2 + i * 60. Inside that block
-                // the code reads the facility at +5 (9 characters), DP at +14, DR at +20, the
+                // Unit block i starts at 238 + nbum_agrege * 7 + nbumaut * 2 + i * 60. Inside that
+                // block the code reads the facility at +5 (9 characters), DP at +14, DR at +20, the
                 // count at +36 (4 characters) and two type codes at +40 and +50 (4 characters
                 // each).
                 for (int i = 0; i < rsa.NbRum; i++)
                 {
-                    rsa.DpRum = rsa.DpRum + ligneRSA.Substring(decalsaut + 14 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 6);
-                    rsa.DrRum = rsa.DrRum + ligneRSA.Substring(decalsaut + 20 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 6);
+                    rsa.DpRum = rsa.DpRum + ligneRSA.Substring(decalsaut + 14 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 6);
+                    rsa.DrRum = rsa.DrRum + ligneRSA.Substring(decalsaut + 20 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 6);
                     // Two type codes per unit, each followed by ';'. For example, two units give
                     // "aaaa;bbbb;cccc;dddd;", so the first unit's first code always occupies
                     // characters 0 to 3.
-                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 40 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4) + ";";
-                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 50 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4) + ";";
+                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 40 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4) + ";";
+                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 50 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4) + ";";
                     // Only units 0 and 1 can set the flags, and only while the running count is
                     // below 2. The count is added after this test, so unit 0 is always checked.
-                    if (nbUM1 < 2 && i < 2)
+                    if (dureeCumulee < 2 && i < 2)
                     {
                         // TypeUm keeps growing, so the Contains checks cover the codes of every
                         // unit read so far. The match is a 2-character substring anywhere in the
@@ -289,15 +289,15 @@ namespace Quatevia.Lotas.Domaine
                         rsa.ScPrem2j = rsa.ScPrem2j || rsa.TypeUm.Contains("03");
                         rsa.ZsPrem2j = rsa.ZsPrem2j || rsa.TypeUm.Contains("07");
                     }
-                    nbUM1 = nbUM1 + UtilsLoTas.ConvertInteger(ligneRSA.Substring(decalsaut + 36 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4));
+                    dureeCumulee = dureeCumulee + UtilsLoTas.ConvertInteger(ligneRSA.Substring(decalsaut + 36 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4));
 
                     // Only the first unit block decides the facility. A match on any later unit
                     // does not set FinessGeo, so the line is rejected.
-                    if (i == 0 && ligneRSA.Substring(decalsaut + 5 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 9) == sFinessGeo)
+                    if (i == 0 && ligneRSA.Substring(decalsaut + 5 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 9) == sFinessGeo)
                     {
                         // TypeUm holds only unit 0's codes at this point. Substring(3, 1) is
                         // therefore the last character of the first type code.
-                        rsa.FinessGeo = ligneRSA.Substring(decalsaut + 5 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 9);
+                        rsa.FinessGeo = ligneRSA.Substring(decalsaut + 5 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 9);
 
                         //Test pour le temps partiel 1er séance		
                         rsa.TypeUm1erP = (rsa.TypeUm.Substring(3, 1) == "P");
@@ -309,26 +309,26 @@ namespace Quatevia.Lotas.Domaine
                 // Diagnoses are 6 characters each and start at decaldiag. Every one is added to
                 // ListDas, and those starting with "E66" after upper-casing are also added to
                 // ListDasOBE.
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     //inclure toutes les DAs pour la création des chainage
-                    rsa.ListDas = rsa.ListDas + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6) + ";";
-                    if (ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6).ToUpper().StartsWith("E66"))
+                    rsa.ListDas = rsa.ListDas + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6) + ";";
+                    if (ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6).ToUpper().StartsWith("E66"))
                     {
-                        rsa.ListDasOBE = rsa.ListDasOBE + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6) + ";";
+                        rsa.ListDasOBE = rsa.ListDasOBE + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6) + ";";
                     }
                 }
                 // Stops at the first diagnosis starting with "Z37", so the flag ends true if any
-                // diagnosis matches. With nbDP of 0 the loop does not run and the flag stays
+                // diagnosis matches. With nbda of 0 the loop does not run and the flag stays
                 // false.
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     rsa.SejourAccouch = ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("Z37");
                     if (rsa.SejourAccouch) break;
                 }
                 // The first-pass check covers the diagnosis block only. The unit blocks are
                 // checked further down, and only if this pass finds nothing.
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     rsa.SejourHPP = ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("O720") || ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("O721");
                     if (rsa.SejourHPP) break;
@@ -409,7 +409,7 @@ namespace Quatevia.Lotas.Domaine
                 if (!rsa.SejourHPP)
                 {
                     //joint position du debut des racines DA
-                    int deb_racine = decalsaut + nbDAS * 2 + nbum * 7 + 14;
+                    int deb_racine = decalsaut + nbumaut * 2 + nbum_agrege * 7 + 14;
                     // For each unit block, reads the two 6-character fields at +14 and +20, the
                     // same fields used for DpRum and DrRum. The flag ends true if either starts
                     // with "O720" or "O721" in any unit.
@@ -475,8 +475,8 @@ namespace Quatevia.Lotas.Domaine
                 rsa.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? true : false);
                 rsa.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? true : false);
                 rsa.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? true : false);
-                int nbDAS = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
-                int nbum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
+                int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
+                int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 rsa.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));
                 rsa.GHSSiNonPriseEnCompteDeInnovation = ligneRSA.Substring(133, 4);
                 rsa.NbSupNN1 = UtilsLoTas.ConvertInteger(ligneRSA.Substring(161, 3));
@@ -490,14 +490,14 @@ namespace Quatevia.Lotas.Domaine
                 if (ligneRSA.Substring(208, 6).ToUpper().StartsWith("E66"))
                 { rsa.DrOBE = ligneRSA.Substring(208, 6); } else { rsa.DrOBE = ""; };
 
-                int nbDP = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
+                int nbda = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
                 rsa.NbActes = UtilsLoTas.ConvertInteger(ligneRSA.Substring(218, 5));
                 rsa.ListDasOBE = (rsa.DrOBE != string.Empty) ? rsa.DrOBE + "*;" : "";
                 #endregion
 
                 #endregion
 
-                int nbUM1 = 0;
+                int dureeCumulee = 0;
 
                 #region Segment B
                 // on verifie que le segement B a été correctement remplit contient le finess geo
@@ -511,26 +511,26 @@ namespace Quatevia.Lotas.Domaine
                 rsa.ListDas = string.Empty;
                 rsa.SejourAnesth = false;
                 rsa.SejRcp = false;
-                int decalccam = nbrum * 60 + nbum * 7 + nbDAS * 2 + nbDP * 6 + decalsaut + 3;
-                int decaldiag = decalsaut + nbDAS * 2 + nbum * 7 + nbrum * 60;
+                int decalccam = nbrum * 60 + nbum_agrege * 7 + nbumaut * 2 + nbda * 6 + decalsaut + 3;
+                int decaldiag = decalsaut + nbumaut * 2 + nbum_agrege * 7 + nbrum * 60;
                 rsa.DpRum = string.Empty;
 
                 // Field 200 counts units from 1, so subtracting 1 gives the zero-based unit index.
                 // A value of 0 or a value above NbRum selects no unit, so the method returns null.
-                int RSAFINESSGEOPRESENT = UtilsLoTas.ConvertInteger(ligneRSA.Substring(200, 2)) - 1;
+                int nSequentielRUMAyantFourniLeDP = UtilsLoTas.ConvertInteger(ligneRSA.Substring(200, 2)) - 1;
 
                 for (int i = 0; i < rsa.NbRum; i++)
                 {
-                    if (i == RSAFINESSGEOPRESENT && ligneRSA.Substring(decalsaut + 5 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 9) == sFinessGeo)
+                    if (i == nSequentielRUMAyantFourniLeDP && ligneRSA.Substring(decalsaut + 5 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 9) == sFinessGeo)
                     {
-                        rsa.DpRum = rsa.DpRum + ligneRSA.Substring(decalsaut + 14 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 6);
-                        rsa.DrRum = rsa.DrRum + ligneRSA.Substring(decalsaut + 20 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 6);
-                        rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 40 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4) + ";";
-                        rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 50 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4) + ";";
+                        rsa.DpRum = rsa.DpRum + ligneRSA.Substring(decalsaut + 14 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 6);
+                        rsa.DrRum = rsa.DrRum + ligneRSA.Substring(decalsaut + 20 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 6);
+                        rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 40 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4) + ";";
+                        rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 50 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4) + ";";
 
                         // Only one unit is read here, so TypeUm holds at most its two codes. The
                         // flags can only be set when the selected unit is unit 0 or unit 1.
-                        if (nbUM1 < 2 && i < 2)
+                        if (dureeCumulee < 2 && i < 2)
                         {
                             rsa.ReaPrem2j = rsa.ReaPrem2j || rsa.TypeUm.Contains("01");
                             rsa.SiPrem2j = rsa.SiPrem2j || rsa.TypeUm.Contains("02");
@@ -539,30 +539,30 @@ namespace Quatevia.Lotas.Domaine
                             rsa.ZsPrem2j = rsa.ZsPrem2j || rsa.TypeUm.Contains("07");
                         }
 
-                        nbUM1 = nbUM1 + UtilsLoTas.ConvertInteger(ligneRSA.Substring(decalsaut + 36 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4));
+                        dureeCumulee = dureeCumulee + UtilsLoTas.ConvertInteger(ligneRSA.Substring(decalsaut + 36 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4));
 
-                        rsa.FinessGeo = ligneRSA.Substring(decalsaut + 5 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 9);
+                        rsa.FinessGeo = ligneRSA.Substring(decalsaut + 5 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 9);
                         // TypeUm contains only the selected unit's codes. The test therefore reads
                         // the fourth character of that unit's first type code.
                         rsa.TypeUm1erP = (rsa.TypeUm.Substring(3, 1) == "P");
                         rsa.TopUHCD = rsa.TypeUm.Contains("07");
                     }
                 }
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     //inclure toutes les DAs pour la création des chainage
-                    rsa.ListDas = rsa.ListDas + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6) + ";";
-                    if (ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6).ToUpper().StartsWith("E66"))
+                    rsa.ListDas = rsa.ListDas + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6) + ";";
+                    if (ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6).ToUpper().StartsWith("E66"))
                     {
-                        rsa.ListDasOBE = rsa.ListDasOBE + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6) + ";";
+                        rsa.ListDasOBE = rsa.ListDasOBE + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6) + ";";
                     }
                 }
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     rsa.SejourAccouch = ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("Z37");
                     if (rsa.SejourAccouch) break;
                 }
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     rsa.SejourHPP = ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("O720") || ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("O721");
                     if (rsa.SejourHPP) break;
@@ -631,7 +631,7 @@ namespace Quatevia.Lotas.Domaine
                 if (!rsa.SejourHPP)
                 {
                     //joint position du debut des racines DA
-                    int deb_racine = decalsaut + nbDAS * 2 + nbum * 7 + 14;
+                    int deb_racine = decalsaut + nbumaut * 2 + nbum_agrege * 7 + 14;
                     for (int i = 0; i < nbrum; i++)
                     {
                         rsa.SejourHPP = ligneRSA.Substring(deb_racine + i * 60, 6).StartsWith("O720") || ligneRSA.Substring(deb_racine + i * 60, 6).StartsWith("O721") ||
@@ -691,8 +691,8 @@ namespace Quatevia.Lotas.Domaine
                 rsa.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? true : false);
                 rsa.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? true : false);
                 rsa.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? true : false);
-                int nbDAS = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
-                int nbum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
+                int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
+                int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 rsa.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));
                 rsa.GHSSiNonPriseEnCompteDeInnovation = ligneRSA.Substring(133, 4);
                 rsa.NbSupNN1 = UtilsLoTas.ConvertInteger(ligneRSA.Substring(161, 3));
@@ -705,13 +705,13 @@ namespace Quatevia.Lotas.Domaine
                 rsa.Dr = ligneRSA.Substring(208, 6).ToUpper();
                 rsa.DrOBE = (ligneRSA.Substring(208, 6).ToUpper().StartsWith("E66")) ? ligneRSA.Substring(208, 6) : "";
 
-                int nbDP = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
+                int nbda = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
                 rsa.NbActes = UtilsLoTas.ConvertInteger(ligneRSA.Substring(218, 5));
                 rsa.ListDasOBE = (rsa.DrOBE != string.Empty) ? rsa.DrOBE + "*;" : "";
                 #endregion
 
 
-                int nbUM1 = 0;
+                int dureeCumulee = 0;
 
                 #region Segment B
                 // on verifie que le segement B a été correctement remplit contient le finess geo
@@ -725,10 +725,10 @@ namespace Quatevia.Lotas.Domaine
                 rsa.ListDas = string.Empty;
                 rsa.SejourAnesth = false;
                 rsa.SejRcp = false;
-                int decalccam = nbrum * 60 + nbum * 7 + nbDAS * 2 + nbDP * 6 + decalsaut + 3;
-                int decaldiag = decalsaut + nbDAS * 2 + nbum * 7 + nbrum * 60;
+                int decalccam = nbrum * 60 + nbum_agrege * 7 + nbumaut * 2 + nbda * 6 + decalsaut + 3;
+                int decaldiag = decalsaut + nbumaut * 2 + nbum_agrege * 7 + nbrum * 60;
 
-                int RSAFINESSGEOPRESENT = UtilsLoTas.ConvertInteger(ligneRSA.Substring(200, 2)) - 1;
+                int nSequentielRUMAyantFourniLeDP = UtilsLoTas.ConvertInteger(ligneRSA.Substring(200, 2)) - 1;
 
                 rsa.DpRum = string.Empty;
                 for (int i = 0; i < rsa.NbRum; i++)
@@ -737,11 +737,11 @@ namespace Quatevia.Lotas.Domaine
                     // In this variant each DpRum and DrRum entry ends with ';'. The other parse
                     // methods join them with no separator, so code that splits these strings must
                     // know which method produced them.
-                    rsa.DpRum = rsa.DpRum + ligneRSA.Substring(decalsaut + 14 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 6) + ";";
-                    rsa.DrRum = rsa.DrRum + ligneRSA.Substring(decalsaut + 20 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 6) + ";";
-                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 40 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4) + ";";
-                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 50 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4) + ";";
-                    if (nbUM1 < 2 && i < 2)
+                    rsa.DpRum = rsa.DpRum + ligneRSA.Substring(decalsaut + 14 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 6) + ";";
+                    rsa.DrRum = rsa.DrRum + ligneRSA.Substring(decalsaut + 20 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 6) + ";";
+                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 40 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4) + ";";
+                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 50 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4) + ";";
+                    if (dureeCumulee < 2 && i < 2)
                     {
                         rsa.ReaPrem2j = rsa.ReaPrem2j || rsa.TypeUm.Contains("01");
                         rsa.SiPrem2j = rsa.SiPrem2j || rsa.TypeUm.Contains("02");
@@ -749,14 +749,14 @@ namespace Quatevia.Lotas.Domaine
                         rsa.ScPrem2j = rsa.ScPrem2j || rsa.TypeUm.Contains("03");
                         rsa.ZsPrem2j = rsa.ZsPrem2j || rsa.TypeUm.Contains("07");
                     }
-                    nbUM1 = nbUM1 + UtilsLoTas.ConvertInteger(ligneRSA.Substring(decalsaut + 36 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4));
+                    dureeCumulee = dureeCumulee + UtilsLoTas.ConvertInteger(ligneRSA.Substring(decalsaut + 36 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4));
 
                     // Runs for the unit named by column 200. TypeUm by then holds the codes of all
                     // units up to that one, so the tests below read the first unit's first code
                     // and look for "07" across all of those units.
-                    if (i == RSAFINESSGEOPRESENT)
+                    if (i == nSequentielRUMAyantFourniLeDP)
                     {
-                        rsa.FinessGeo = ligneRSA.Substring(decalsaut + 5 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 9);
+                        rsa.FinessGeo = ligneRSA.Substring(decalsaut + 5 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 9);
 
                         //Test pour le temps partiel 1er séance		
                         rsa.TypeUm1erP = (rsa.TypeUm.Substring(3, 1) == "P");
@@ -765,21 +765,21 @@ namespace Quatevia.Lotas.Domaine
                         rsa.TopUHCD = rsa.TypeUm.Contains("07");
                     }
                 }
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     //inclure toutes les DAs pour la création des chainage
-                    rsa.ListDas = rsa.ListDas + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6) + ";";
-                    if (ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6).ToUpper().StartsWith("E66"))
+                    rsa.ListDas = rsa.ListDas + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6) + ";";
+                    if (ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6).ToUpper().StartsWith("E66"))
                     {
-                        rsa.ListDasOBE = rsa.ListDasOBE + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6) + ";";
+                        rsa.ListDasOBE = rsa.ListDasOBE + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6) + ";";
                     }
                 }
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     rsa.SejourAccouch = ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("Z37");
                     if (rsa.SejourAccouch) break;
                 }
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     rsa.SejourHPP = ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("O720") || ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("O721");
                     if (rsa.SejourHPP) break;
@@ -848,7 +848,7 @@ namespace Quatevia.Lotas.Domaine
                 if (!rsa.SejourHPP)
                 {
                     //joint position du debut des racines DA
-                    int deb_racine = decalsaut + nbDAS * 2 + nbum * 7 + 14;
+                    int deb_racine = decalsaut + nbumaut * 2 + nbum_agrege * 7 + 14;
                     for (int i = 0; i < nbrum; i++)
                     {
                         rsa.SejourHPP = ligneRSA.Substring(deb_racine + i * 60, 6).StartsWith("O720") || ligneRSA.Substring(deb_racine + i * 60, 6).StartsWith("O721") ||
@@ -907,8 +907,8 @@ namespace Quatevia.Lotas.Domaine
                 rsa.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? true : false);
                 rsa.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? true : false);
                 rsa.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? true : false);
-                int nbDAS = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
-                int nbum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
+                int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
+                int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 rsa.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));
                 rsa.GHSSiNonPriseEnCompteDeInnovation = ligneRSA.Substring(133, 4);
                 rsa.NbSupNN1 = UtilsLoTas.ConvertInteger(ligneRSA.Substring(161, 3));
@@ -921,13 +921,13 @@ namespace Quatevia.Lotas.Domaine
                 rsa.Dr = ligneRSA.Substring(208, 6).ToUpper();
                 rsa.DrOBE = (ligneRSA.Substring(208, 6).ToUpper().StartsWith("E66")) ? ligneRSA.Substring(208, 6) : "";
 
-                int nbDP = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
+                int nbda = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
                 rsa.NbActes = UtilsLoTas.ConvertInteger(ligneRSA.Substring(218, 5));
                 rsa.ListDasOBE = (rsa.DrOBE != string.Empty) ? rsa.DrOBE + "*;" : "";
                 #endregion
 
 
-                int nbUM1 = 0;
+                int dureeCumulee = 0;
 
                 #region Segment B
                 // on verifie que le segement B a été correctement remplit contient le finess geo
@@ -941,19 +941,19 @@ namespace Quatevia.Lotas.Domaine
                 rsa.ListDas = string.Empty;
                 rsa.SejourAnesth = false;
                 rsa.SejRcp = false;
-                int decalccam = nbrum * 60 + nbum * 7 + nbDAS * 2 + nbDP * 6 + decalsaut + 3;
-                int decaldiag = decalsaut + nbDAS * 2 + nbum * 7 + nbrum * 60;
+                int decalccam = nbrum * 60 + nbum_agrege * 7 + nbumaut * 2 + nbda * 6 + decalsaut + 3;
+                int decaldiag = decalsaut + nbumaut * 2 + nbum_agrege * 7 + nbrum * 60;
                 rsa.DpRum = string.Empty;
                 // With NbRum of 0 this loop leaves TypeUm null, so the Substring call after the
                 // loop throws and the method returns null.
                 for (int i = 0; i < rsa.NbRum; i++)
                 {
-                    rsa.FinessGeo = ligneRSA.Substring(decalsaut + 5 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 9);
-                    rsa.DpRum = rsa.DpRum + ligneRSA.Substring(decalsaut + 14 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 6);
-                    rsa.DrRum = rsa.DrRum + ligneRSA.Substring(decalsaut + 20 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 6);
-                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 40 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4) + ";";
-                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 50 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4) + ";";
-                    if (nbUM1 < 2 && i < 2)
+                    rsa.FinessGeo = ligneRSA.Substring(decalsaut + 5 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 9);
+                    rsa.DpRum = rsa.DpRum + ligneRSA.Substring(decalsaut + 14 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 6);
+                    rsa.DrRum = rsa.DrRum + ligneRSA.Substring(decalsaut + 20 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 6);
+                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 40 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4) + ";";
+                    rsa.TypeUm = rsa.TypeUm + ligneRSA.Substring(decalsaut + 50 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4) + ";";
+                    if (dureeCumulee < 2 && i < 2)
                     {
                         rsa.ReaPrem2j = rsa.ReaPrem2j || rsa.TypeUm.Contains("01");
                         rsa.SiPrem2j = rsa.SiPrem2j || rsa.TypeUm.Contains("02");
@@ -961,28 +961,28 @@ namespace Quatevia.Lotas.Domaine
                         rsa.ScPrem2j = rsa.ScPrem2j || rsa.TypeUm.Contains("03");
                         rsa.ZsPrem2j = rsa.ZsPrem2j || rsa.TypeUm.Contains("07");
                     }
-                    nbUM1 = nbUM1 + UtilsLoTas.ConvertInteger(ligneRSA.Substring(decalsaut + 36 + (nbum) * 7 + (nbDAS * 2) + (i * 60), 4));
+                    dureeCumulee = dureeCumulee + UtilsLoTas.ConvertInteger(ligneRSA.Substring(decalsaut + 36 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 60), 4));
                 }
                 // Tested after the loop, on the first unit's first type code.
                 rsa.TypeUm1erP = (rsa.TypeUm.Substring(3, 1) == "P");
                 // Unlike the other methods, this looks only at the first 2 characters of the first
                 // type code, not anywhere in TypeUm.
                 rsa.TopUHCD = rsa.TypeUm.Substring(0, 2) == "07";
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     //inclure toutes les DAs pour la création des chainage
-                    rsa.ListDas = rsa.ListDas + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6) + ";";
-                    if (ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6).ToUpper().StartsWith("E66"))
+                    rsa.ListDas = rsa.ListDas + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6) + ";";
+                    if (ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6).ToUpper().StartsWith("E66"))
                     {
-                        rsa.ListDasOBE = rsa.ListDasOBE + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum) * 7 + (nbDAS * 2) + (i * 6), 6) + ";";
+                        rsa.ListDasOBE = rsa.ListDasOBE + ligneRSA.Substring(decalsaut + nbrum * 60 + (nbum_agrege) * 7 + (nbumaut * 2) + (i * 6), 6) + ";";
                     }
                 }
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     rsa.SejourAccouch = ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("Z37");
                     if (rsa.SejourAccouch) break;
                 }
-                for (int i = 0; i < nbDP; i++)
+                for (int i = 0; i < nbda; i++)
                 {
                     rsa.SejourHPP = ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("O720") || ligneRSA.Substring(decaldiag + (i * 6), 6).StartsWith("O721");
                     if (rsa.SejourHPP) break;
@@ -1051,7 +1051,7 @@ namespace Quatevia.Lotas.Domaine
                 if (!rsa.SejourHPP)
                 {
                     //joint position du debut des racines DA
-                    int deb_racine = decalsaut + nbDAS * 2 + nbum * 7 + 14;
+                    int deb_racine = decalsaut + nbumaut * 2 + nbum_agrege * 7 + 14;
                     for (int i = 0; i < nbrum; i++)
                     {
                         rsa.SejourHPP = ligneRSA.Substring(deb_racine + i * 60, 6).StartsWith("O720") || ligneRSA.Substring(deb_racine + i * 60, 6).StartsWith("O721") ||

@@ -242,8 +242,8 @@ namespace Quatevia.Lotas.Domaine
             // swallowed, and the caller just gets null.
             try
             {
-                // Fixed header length. The variable part of the line starts here: nbum blocks of 7
-                // characters, then nbumaut blocks of 2, then nbrum unit blocks of 60, then nbda
+                // Fixed header length. The variable part of the line starts here: nbum_agrege blocks
+                // of 7 characters, then nbumaut blocks of 2, then nbrum unit blocks of 60, then nbda
                 // diagnoses of 6, then procedures of 24.
                 int idecData = 238;
                 Rsa225 obj = new Rsa225();
@@ -271,10 +271,10 @@ namespace Quatevia.Lotas.Domaine
                 obj.TopRadiationPartielleAlimta = (ligneRSA.Substring(104, 1) == "1" ? true : false);//Radiation partielle Alimta
                 obj.TopGHSMinore = (ligneRSA.Substring(106, 1) == "1" ? true : false);//GHS minoré
 
-                // nbumaut and nbum are one-digit counts. They shift every later offset, so they
-                // must be read before any variable-part offset is computed.
+                // nbumaut and nbum_agrege are one-digit counts. They shift every later offset, so
+                // they must be read before any variable-part offset is computed.
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
-                int nbum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
+                int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 obj.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));    //type de génération automatique du RSA
                 obj.GHSSiNonPriseEnCompteDeInnovation = ligneRSA.Substring(133, 4); //GHS si non pris en compte d'innovation
 
@@ -297,7 +297,7 @@ namespace Quatevia.Lotas.Domaine
                 // The related diagnosis, when kept, is marked with "*;" so it can be told apart
                 // from the secondary diagnoses appended after it.
                 obj.ListDasOBE = (obj.DrOBE != string.Empty) ? (obj.DrOBE + "*;"): "";
-                int danb = 0;
+                int dureeCumulee = 0;
                 // Set from a GHM prefix alone, before any unit is read.
                 obj.MatPrem2j = obj.GhmGenrsa.StartsWith("14");
                 obj.SejourMultirum = obj.NbRum > 1;
@@ -312,27 +312,27 @@ namespace Quatevia.Lotas.Domaine
 
 
                 // Procedures start 3 characters after the last diagnosis. Example: nbrum=2,
-                // nbum=1, nbumaut=0, nbda=3 gives 120+7+0+18+238+3 = 386.
-                int actesdeb = ((((nbrum * 60) + (nbum * 7)) + (nbumaut * 2)) + (nbda * 6)) + idecData + 3;   //Adapté si 1 seul DA
+                // nbum_agrege=1, nbumaut=0, nbda=3 gives 120+7+0+18+238+3 = 386.
+                int actesdeb = ((((nbrum * 60) + (nbum_agrege * 7)) + (nbumaut * 2)) + (nbda * 6)) + idecData + 3;   //Adapté si 1 seul DA
 
                 // Start of the secondary diagnoses, right after the unit blocks. With the same
                 // example this is 238+0+7+120 = 365.
-                int dadeb = (idecData + (nbumaut * 2) + (nbum * 7) + (nbrum * 60));
+                int dadeb = (idecData + (nbumaut * 2) + (nbum_agrege * 7) + (nbrum * 60));
                 obj.DpRum = string.Empty;
                 for (int i = 0; i < obj.NbRum; i++)
                 {
                     // Inside unit block i, the principal diagnosis is at +14 and the related
                     // diagnosis at +20, 6 characters each. The two 4-character unit types are at
                     // +40 and +50.
-                    obj.DpRum += ligneRSA.Substring(idecData + 14 + (nbum * 7) + (nbumaut * 2) + (i * 60), 6);                    
-                    obj.DrRum += ligneRSA.Substring(idecData + 20 + (nbum * 7) + (nbumaut * 2) + (i * 60), 6);
-                    obj.TypeUm += ligneRSA.Substring(idecData + 40 + (nbum * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
-                    obj.TypeUm += ligneRSA.Substring(idecData + 50 + (nbum * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
+                    obj.DpRum += ligneRSA.Substring(idecData + 14 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 6);                    
+                    obj.DrRum += ligneRSA.Substring(idecData + 20 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 6);
+                    obj.TypeUm += ligneRSA.Substring(idecData + 40 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
+                    obj.TypeUm += ligneRSA.Substring(idecData + 50 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
 
                     // TypeUm accumulates across iterations, so Contains here also sees the types
                     // of earlier units. The checks run only for the first two units and only while
                     // the day total of the preceding units is below 2.
-                    if (danb < 2)
+                    if (dureeCumulee < 2)
                     {
                         if (i < 2)
                         {
@@ -345,13 +345,13 @@ namespace Quatevia.Lotas.Domaine
                     }
                     // Adds this unit's 4-character day count after the checks, so the first unit
                     // is always checked.
-                    danb += UtilsLoTas.ConvertInteger(ligneRSA.Substring((idecData + 36 + (nbum * 7) + (nbumaut * 2) + (i * 60)), 4));
+                    dureeCumulee += UtilsLoTas.ConvertInteger(ligneRSA.Substring((idecData + 36 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60)), 4));
 
                     // Only the first unit block decides the facility. Later units are never
                     // compared with sFinessGeo.
-                    if ((i == 0) && (ligneRSA.Substring(idecData + 5 + (nbum * 7) + (nbumaut * 2) + (i * 60), 9) == sFinessGeo))
+                    if ((i == 0) && (ligneRSA.Substring(idecData + 5 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 9) == sFinessGeo))
                     {
-                        obj.FinessGeo = ligneRSA.Substring(idecData + 5 + (nbum * 7) + (nbumaut * 2) + (i * 60), 9);
+                        obj.FinessGeo = ligneRSA.Substring(idecData + 5 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 9);
                         // Character 3 of TypeUm is the last character of the first unit's first
                         // type, because it is the first thing appended.
                         obj.TypeUm1erP = obj.TypeUm.Substring(3, 1) == "P";
@@ -363,11 +363,11 @@ namespace Quatevia.Lotas.Domaine
                 {
                     // The secondary diagnoses keep their raw case in ListDas. Only the "E66" test
                     // upper-cases them.
-                    obj.ListDas += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
+                    obj.ListDas += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
 
-                    if (ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6).ToUpper().StartsWith("E66"))
+                    if (ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6).ToUpper().StartsWith("E66"))
                     {
-                        obj.ListDasOBE += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
+                        obj.ListDasOBE += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
                     }
                 }
 
@@ -505,15 +505,15 @@ namespace Quatevia.Lotas.Domaine
 
 
                 // When no secondary diagnosis matched, the principal and related diagnoses of
-                // every unit are also checked. dr points at the principal diagnosis, and dr+6 at
-                // the related one.
+                // every unit are also checked. deb_racine points at the principal diagnosis, and
+                // deb_racine+6 at the related one.
                 if (!obj.SejourHPP)
                 {
-                    int dr = idecData + (nbumaut * 2) + (nbum * 7) + 14;
+                    int deb_racine = idecData + (nbumaut * 2) + (nbum_agrege * 7) + 14;
 
                     for (int i = 0; i < nbrum; i++)
                     {
-                        obj.SejourHPP = ( ligneRSA.Substring((dr + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((dr + (i * 60)), 6).StartsWith("O721") || ligneRSA.Substring((dr + 6 + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((dr + 6 + (i * 60)), 6).StartsWith("O721"));
+                        obj.SejourHPP = ( ligneRSA.Substring((deb_racine + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((deb_racine + (i * 60)), 6).StartsWith("O721") || ligneRSA.Substring((deb_racine + 6 + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((deb_racine + 6 + (i * 60)), 6).StartsWith("O721"));
                         if (obj.SejourHPP)
                         {
                             break;
@@ -576,7 +576,7 @@ namespace Quatevia.Lotas.Domaine
                 obj.TopGHSMinore = (ligneRSA.Substring(106, 1) == "1" ? true : false);
 
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
-                int nbum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
+                int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 obj.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));    //type de génération automatique du RSA
                 obj.GHSSiNonPriseEnCompteDeInnovation = ligneRSA.Substring(133, 4); //GHS si non pris en compte d'innovation
 
@@ -594,7 +594,7 @@ namespace Quatevia.Lotas.Domaine
                 int nbda = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
                 obj.NbActes = UtilsLoTas.ConvertInteger(ligneRSA.Substring(218, 5));
                 obj.ListDasOBE = (obj.DrOBE != string.Empty) ? (obj.DrOBE + "*;") : "";
-                int danb = 0;
+                int dureeCumulee = 0;
                 obj.MatPrem2j = obj.GhmGenrsa.StartsWith("14");
                 obj.SejourMultirum = obj.NbRum > 1;
                 obj.ReaPrem2j = false;
@@ -607,9 +607,9 @@ namespace Quatevia.Lotas.Domaine
                 obj.SejRcp = false;
 
 
-                int actesdeb = ((((nbrum * 60) + (nbum * 7)) + (nbumaut * 2)) + (nbda * 6)) + idecData + 3;   //Adapté si 1 seul DA
+                int actesdeb = ((((nbrum * 60) + (nbum_agrege * 7)) + (nbumaut * 2)) + (nbda * 6)) + idecData + 3;   //Adapté si 1 seul DA
 
-                int dadeb = (idecData + (nbumaut * 2) + (nbum * 7) + (nbrum * 60));
+                int dadeb = (idecData + (nbumaut * 2) + (nbum_agrege * 7) + (nbrum * 60));
                 // The stored unit sequence number is 1-based. Subtracting 1 lets it be compared
                 // with the 0-based loop index. For example, "02" selects i = 1.
                 int nSequentielRUMAyantFourniLeDP = UtilsLoTas.ConvertInteger(ligneRSA.Substring(200, 2)) - 1;
@@ -620,16 +620,16 @@ namespace Quatevia.Lotas.Domaine
 
                     if (i == nSequentielRUMAyantFourniLeDP)
                     {
-                        if ((ligneRSA.Substring(idecData + 5 + (nbum * 7) + (nbumaut * 2) + (i * 60), 9) == sFinessGeo))
+                        if ((ligneRSA.Substring(idecData + 5 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 9) == sFinessGeo))
                         {
-                            obj.DpRum += ligneRSA.Substring(idecData + 14 + (nbum * 7) + (nbumaut * 2) + (i * 60), 6);
-                            obj.DrRum += ligneRSA.Substring(idecData + 20 + (nbum * 7) + (nbumaut * 2) + (i * 60), 6);
-                            obj.TypeUm += ligneRSA.Substring(idecData + 40 + (nbum * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
-                            obj.TypeUm += ligneRSA.Substring(idecData + 50 + (nbum * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
+                            obj.DpRum += ligneRSA.Substring(idecData + 14 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 6);
+                            obj.DrRum += ligneRSA.Substring(idecData + 20 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 6);
+                            obj.TypeUm += ligneRSA.Substring(idecData + 40 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
+                            obj.TypeUm += ligneRSA.Substring(idecData + 50 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
 
                             // Because of the i < 2 test, these flags can only be set when the
                             // selected unit is the first or second one.
-                            if (danb < 2)
+                            if (dureeCumulee < 2)
                             {
                                 if (i < 2)
                                 {
@@ -641,10 +641,10 @@ namespace Quatevia.Lotas.Domaine
                                 }
                             }
 
-                            danb += UtilsLoTas.ConvertInteger(ligneRSA.Substring((idecData + 36 + (nbum * 7) + (nbumaut * 2) + (i * 60)), 4));
+                            dureeCumulee += UtilsLoTas.ConvertInteger(ligneRSA.Substring((idecData + 36 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60)), 4));
 
 
-                            obj.FinessGeo = ligneRSA.Substring(idecData + 5 + (nbum * 7) + (nbumaut * 2) + (i * 60), 9);
+                            obj.FinessGeo = ligneRSA.Substring(idecData + 5 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 9);
                             // TypeUm holds only the selected unit here, so character 3 belongs to
                             // that unit's first type.
                             obj.TypeUm1erP = obj.TypeUm.Substring(3, 1) == "P";
@@ -657,11 +657,11 @@ namespace Quatevia.Lotas.Domaine
 
                 for (int i = 0; i < nbda; i++)
                 {
-                    obj.ListDas += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
+                    obj.ListDas += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
 
-                    if (ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6).ToUpper().StartsWith("E66"))
+                    if (ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6).ToUpper().StartsWith("E66"))
                     {
-                        obj.ListDasOBE += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
+                        obj.ListDasOBE += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
                     }
                 }
 
@@ -785,11 +785,11 @@ namespace Quatevia.Lotas.Domaine
 
                 if (!obj.SejourHPP)
                 {
-                    int dr = idecData + (nbumaut * 2) + (nbum * 7) + 14;
+                    int deb_racine = idecData + (nbumaut * 2) + (nbum_agrege * 7) + 14;
 
                     for (int i = 0; i < nbrum; i++)
                     {
-                        obj.SejourHPP = (ligneRSA.Substring((dr + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((dr + (i * 60)), 6).StartsWith("O721") || ligneRSA.Substring((dr + 6 + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((dr + 6 + (i * 60)), 6).StartsWith("O721"));
+                        obj.SejourHPP = (ligneRSA.Substring((deb_racine + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((deb_racine + (i * 60)), 6).StartsWith("O721") || ligneRSA.Substring((deb_racine + 6 + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((deb_racine + 6 + (i * 60)), 6).StartsWith("O721"));
                         if (obj.SejourHPP)
                         {
                             break;
@@ -851,7 +851,7 @@ namespace Quatevia.Lotas.Domaine
                 obj.TopGHSMinore = (ligneRSA.Substring(106, 1) == "1" ? true : false);
 
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
-                int nbum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
+                int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 obj.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));    //type de génération automatique du RSA
                 obj.GHSSiNonPriseEnCompteDeInnovation = ligneRSA.Substring(133, 4); //GHS si non pris en compte d'innovation
 
@@ -869,7 +869,7 @@ namespace Quatevia.Lotas.Domaine
                 int nbda = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
                 obj.NbActes = UtilsLoTas.ConvertInteger(ligneRSA.Substring(218, 5));
                 obj.ListDasOBE = (obj.DrOBE != string.Empty) ? (obj.DrOBE + "*;") : "";
-                int danb = 0;
+                int dureeCumulee = 0;
                 obj.MatPrem2j = obj.GhmGenrsa.StartsWith("14");
                 obj.SejourMultirum = obj.NbRum > 1;
                 obj.ReaPrem2j = false;
@@ -882,9 +882,9 @@ namespace Quatevia.Lotas.Domaine
                 obj.SejRcp = false;
 
 
-                int actesdeb = ((((nbrum * 60) + (nbum * 7)) + (nbumaut * 2)) + (nbda * 6)) + idecData + 3;   //Adapté si 1 seul DA
+                int actesdeb = ((((nbrum * 60) + (nbum_agrege * 7)) + (nbumaut * 2)) + (nbda * 6)) + idecData + 3;   //Adapté si 1 seul DA
 
-                int dadeb = (idecData + (nbumaut * 2) + (nbum * 7) + (nbrum * 60));
+                int dadeb = (idecData + (nbumaut * 2) + (nbum_agrege * 7) + (nbrum * 60));
                 int nSequentielRUMAyantFourniLeDP = UtilsLoTas.ConvertInteger(ligneRSA.Substring(200, 2)) - 1;
                 obj.DpRum = string.Empty;
 
@@ -892,12 +892,12 @@ namespace Quatevia.Lotas.Domaine
                 {
                     // The ";" separators make DpRum and DrRum 7 characters per unit in this
                     // variant, against 6 in the other parsers.
-                    obj.DpRum = obj.DpRum + ligneRSA.Substring(idecData + 14 + (nbum * 7) + (nbumaut * 2) + (i * 60), 6) + ";";
-                    obj.DrRum = obj.DrRum + ligneRSA.Substring(idecData + 20 + (nbum * 7) + (nbumaut * 2) + (i * 60), 6) + ";";
-                    obj.TypeUm = obj.TypeUm + ligneRSA.Substring(idecData + 40 + (nbum * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
-                    obj.TypeUm = obj.TypeUm + ligneRSA.Substring(idecData + 50 + (nbum * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
+                    obj.DpRum = obj.DpRum + ligneRSA.Substring(idecData + 14 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 6) + ";";
+                    obj.DrRum = obj.DrRum + ligneRSA.Substring(idecData + 20 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 6) + ";";
+                    obj.TypeUm = obj.TypeUm + ligneRSA.Substring(idecData + 40 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
+                    obj.TypeUm = obj.TypeUm + ligneRSA.Substring(idecData + 50 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
 
-                    if (danb < 2)
+                    if (dureeCumulee < 2)
                     {
                         if (i < 2)
                         {
@@ -909,7 +909,7 @@ namespace Quatevia.Lotas.Domaine
                         }
                     }
 
-                    danb += UtilsLoTas.ConvertInteger(ligneRSA.Substring((idecData + 36 + (nbum * 7) + (nbumaut * 2) + (i * 60)), 4));
+                    dureeCumulee += UtilsLoTas.ConvertInteger(ligneRSA.Substring((idecData + 36 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60)), 4));
 
 
                     // Facility and TopUHCD are taken when the loop reaches the unit that supplied
@@ -917,7 +917,7 @@ namespace Quatevia.Lotas.Domaine
                     // so Contains("07") may match one of those.
                     if (i == nSequentielRUMAyantFourniLeDP)
                     {
-                        obj.FinessGeo = ligneRSA.Substring(idecData + 5 + (nbum * 7) + (nbumaut * 2) + (i * 60), 9);
+                        obj.FinessGeo = ligneRSA.Substring(idecData + 5 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 9);
                         obj.TypeUm1erP = obj.TypeUm.Substring(3, 1) == "P";
                         obj.TopUHCD = obj.TypeUm.Contains("07");
 
@@ -926,11 +926,11 @@ namespace Quatevia.Lotas.Domaine
 
                 for (int i = 0; i < nbda; i++)
                 {
-                    obj.ListDas += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
+                    obj.ListDas += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
 
-                    if (ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6).ToUpper().StartsWith("E66"))
+                    if (ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6).ToUpper().StartsWith("E66"))
                     {
-                        obj.ListDasOBE += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
+                        obj.ListDasOBE += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
                     }
                 }
 
@@ -1054,11 +1054,11 @@ namespace Quatevia.Lotas.Domaine
 
                 if (!obj.SejourHPP)
                 {
-                    int dr = idecData + (nbumaut * 2) + (nbum * 7) + 14;
+                    int deb_racine = idecData + (nbumaut * 2) + (nbum_agrege * 7) + 14;
 
                     for (int i = 0; i < nbrum; i++)
                     {
-                        obj.SejourHPP = (ligneRSA.Substring((dr + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((dr + (i * 60)), 6).StartsWith("O721") || ligneRSA.Substring((dr + 6 + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((dr + 6 + (i * 60)), 6).StartsWith("O721"));
+                        obj.SejourHPP = (ligneRSA.Substring((deb_racine + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((deb_racine + (i * 60)), 6).StartsWith("O721") || ligneRSA.Substring((deb_racine + 6 + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((deb_racine + 6 + (i * 60)), 6).StartsWith("O721"));
                         if (obj.SejourHPP)
                         {
                             break;
@@ -1119,7 +1119,7 @@ namespace Quatevia.Lotas.Domaine
                 obj.TopGHSMinore = (ligneRSA.Substring(106, 1) == "1" ? true : false);//GHS minoré
 
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
-                int nbum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
+                int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 obj.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));    //type de génération automatique du RSA
                 obj.GHSSiNonPriseEnCompteDeInnovation = ligneRSA.Substring(133, 4); //GHS si non pris en compte d'innovation
 
@@ -1137,7 +1137,7 @@ namespace Quatevia.Lotas.Domaine
                 int nbda = UtilsLoTas.ConvertInteger(ligneRSA.Substring(214, 4));
                 obj.NbActes = UtilsLoTas.ConvertInteger(ligneRSA.Substring(218, 5));
                 obj.ListDasOBE = (obj.DrOBE != string.Empty) ? (obj.DrOBE + "*;") : "";
-                int danb = 0;
+                int dureeCumulee = 0;
                 obj.MatPrem2j = obj.GhmGenrsa.StartsWith("14");
                 obj.SejourMultirum = obj.NbRum > 1;
                 obj.ReaPrem2j = false;
@@ -1150,21 +1150,21 @@ namespace Quatevia.Lotas.Domaine
                 obj.SejRcp = false;
 
 
-                int actesdeb = ((((nbrum * 60) + (nbum * 7)) + (nbumaut * 2)) + (nbda * 6)) + idecData + 3;   //Adapté si 1 seul DA
+                int actesdeb = ((((nbrum * 60) + (nbum_agrege * 7)) + (nbumaut * 2)) + (nbda * 6)) + idecData + 3;   //Adapté si 1 seul DA
 
-                int dadeb = (idecData + (nbumaut * 2) + (nbum * 7) + (nbrum * 60));
+                int dadeb = (idecData + (nbumaut * 2) + (nbum_agrege * 7) + (nbrum * 60));
                 obj.DpRum = string.Empty;
                 for (int i = 0; i < obj.NbRum; i++)
                 {
                     // Overwritten on each unit, so FinessGeo ends up holding the last unit's
                     // facility number.
-                    obj.FinessGeo = ligneRSA.Substring(idecData + 5 + (nbum * 7) + (nbumaut * 2) + (i * 60), 9);
-                    obj.DpRum += ligneRSA.Substring(idecData + 14 + (nbum * 7) + (nbumaut * 2) + (i * 60), 6);
-                    obj.DrRum += ligneRSA.Substring(idecData + 20 + (nbum * 7) + (nbumaut * 2) + (i * 60), 6);
-                    obj.TypeUm += ligneRSA.Substring(idecData + 40 + (nbum * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
-                    obj.TypeUm += ligneRSA.Substring(idecData + 50 + (nbum * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
+                    obj.FinessGeo = ligneRSA.Substring(idecData + 5 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 9);
+                    obj.DpRum += ligneRSA.Substring(idecData + 14 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 6);
+                    obj.DrRum += ligneRSA.Substring(idecData + 20 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 6);
+                    obj.TypeUm += ligneRSA.Substring(idecData + 40 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
+                    obj.TypeUm += ligneRSA.Substring(idecData + 50 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60), 4) + ";";
 
-                    if (danb < 2)
+                    if (dureeCumulee < 2)
                     {
                         if (i < 2)
                         {
@@ -1175,7 +1175,7 @@ namespace Quatevia.Lotas.Domaine
                             obj.ZsPrem2j = (obj.ZsPrem2j || obj.TypeUm.Contains("07"));
                         }
                     }
-                    danb += UtilsLoTas.ConvertInteger(ligneRSA.Substring((idecData + 36 + (nbum * 7) + (nbumaut * 2) + (i * 60)), 4));
+                    dureeCumulee += UtilsLoTas.ConvertInteger(ligneRSA.Substring((idecData + 36 + (nbum_agrege * 7) + (nbumaut * 2) + (i * 60)), 4));
                 }
 
                 // Reads from the first unit. With NbRum of zero, TypeUm is null, this line throws,
@@ -1188,11 +1188,11 @@ namespace Quatevia.Lotas.Domaine
 
                 for (int i = 0; i < nbda; i++)
                 {
-                    obj.ListDas += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
+                    obj.ListDas += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
 
-                    if (ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6).ToUpper().StartsWith("E66"))
+                    if (ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6).ToUpper().StartsWith("E66"))
                     {
-                        obj.ListDasOBE += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
+                        obj.ListDasOBE += ligneRSA.Substring((idecData + (nbrum * 60) + (nbum_agrege * 7) + (nbumaut * 2) + (i * 6)), 6) + ";";
                     }
                 }
 
@@ -1316,11 +1316,11 @@ namespace Quatevia.Lotas.Domaine
 
                 if (!obj.SejourHPP)
                 {
-                    int dr = idecData + (nbumaut * 2) + (nbum * 7) + 14;
+                    int deb_racine = idecData + (nbumaut * 2) + (nbum_agrege * 7) + 14;
 
                     for (int i = 0; i < nbrum; i++)
                     {
-                        obj.SejourHPP = (ligneRSA.Substring((dr + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((dr + (i * 60)), 6).StartsWith("O721") || ligneRSA.Substring((dr + 6 + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((dr + 6 + (i * 60)), 6).StartsWith("O721"));
+                        obj.SejourHPP = (ligneRSA.Substring((deb_racine + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((deb_racine + (i * 60)), 6).StartsWith("O721") || ligneRSA.Substring((deb_racine + 6 + (i * 60)), 6).StartsWith("O720") || ligneRSA.Substring((deb_racine + 6 + (i * 60)), 6).StartsWith("O721"));
                         if (obj.SejourHPP)
                         {
                             break;
