@@ -116,10 +116,10 @@ namespace Quatevia.Lotas.Domaine
             // Defaults to 1 when the field cannot be read, so an unreadable value still counts as
             // one session.
             rsaLu.NbSeances = UtilsLoTas.ConvertInteger(ligneRSA.Substring(88, 2),1);
-            rsaLu.TopAdmissionMaisondeNaissance = ((ligneRSA.Substring(102, 1) == "1") ? 1 : 0) != 0;
-            rsaLu.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? 1 : 0) != 0;
-            rsaLu.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? 1 : 0) != 0;
-            rsaLu.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? 1 : 0) != 0;
+            rsaLu.TopAdmissionMaisondeNaissance = ligneRSA.Substring(102, 1) == "1";
+            rsaLu.TopRadiationPartielleAvastin = ligneRSA.Substring(103, 1) == "1";
+            rsaLu.TopRadiationPartielleAlimta = ligneRSA.Substring(104, 1) == "1";
+            rsaLu.TopGHSMinore = ligneRSA.Substring(106, 1) == "1";
             int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1),0);
             int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1),0);
             rsaLu.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1),0);

@@ -176,7 +176,6 @@ namespace Quatevia.Lotas.Domaine
                 Rsa224 rsa = new Rsa224();
 
                 rsa.IndexRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
-                int nindx = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
 
                 rsa.GhmGenrsa = ligneRSA.Substring(41, 6).ToUpper();
 
@@ -202,10 +201,10 @@ namespace Quatevia.Lotas.Domaine
                 rsa.TypeSejour = ligneRSA.Substring(69, 1).ToUpper();
                 rsa.DureeSejour = UtilsLoTas.ConvertInteger(ligneRSA.Substring(70, 4));
                 rsa.NbSeances = UtilsLoTas.ConvertInteger(ligneRSA.Substring(88, 2), 1);
-                rsa.TopAdmissionMaisondeNaissance = ((ligneRSA.Substring(102, 1) == "1") ? true : false);
-                rsa.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? true : false);
-                rsa.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? true : false);
-                rsa.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? true : false);
+                rsa.TopAdmissionMaisondeNaissance = ligneRSA.Substring(102, 1) == "1";
+                rsa.TopRadiationPartielleAvastin = ligneRSA.Substring(103, 1) == "1";
+                rsa.TopRadiationPartielleAlimta = ligneRSA.Substring(104, 1) == "1";
+                rsa.TopGHSMinore = ligneRSA.Substring(106, 1) == "1";
                 // nbumaut, nbum_agrege and nbda are not stored. They only size the blocks that come
                 // before the unit, diagnosis and procedure areas, so each must be read before any
                 // offset is computed.
@@ -428,7 +427,7 @@ namespace Quatevia.Lotas.Domaine
                 if (rsa.FinessGeo == sFinessGeo) return rsa;
                 else return null;
             }
-            catch (Exception ex)
+            catch
             {
                 return null;
             }
@@ -471,10 +470,10 @@ namespace Quatevia.Lotas.Domaine
                 rsa.TypeSejour = ligneRSA.Substring(69, 1).ToUpper();
                 rsa.DureeSejour = UtilsLoTas.ConvertInteger(ligneRSA.Substring(70, 4));
                 rsa.NbSeances = UtilsLoTas.ConvertInteger(ligneRSA.Substring(88, 2), 1);
-                rsa.TopAdmissionMaisondeNaissance = ((ligneRSA.Substring(102, 1) == "1") ? true : false);
-                rsa.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? true : false);
-                rsa.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? true : false);
-                rsa.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? true : false);
+                rsa.TopAdmissionMaisondeNaissance = ligneRSA.Substring(102, 1) == "1";
+                rsa.TopRadiationPartielleAvastin = ligneRSA.Substring(103, 1) == "1";
+                rsa.TopRadiationPartielleAlimta = ligneRSA.Substring(104, 1) == "1";
+                rsa.TopGHSMinore = ligneRSA.Substring(106, 1) == "1";
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
                 int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 rsa.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));
@@ -646,7 +645,7 @@ namespace Quatevia.Lotas.Domaine
                 if (rsa.FinessGeo == sFinessGeo) return rsa;
                 else return null;
             }
-            catch (Exception ex)
+            catch
             {
                 return null;
             }
@@ -667,7 +666,6 @@ namespace Quatevia.Lotas.Domaine
                 Rsa224 rsa = new Rsa224();
 
                 rsa.IndexRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
-                int nindx = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
 
                 rsa.GhmGenrsa = ligneRSA.Substring(41, 6).ToUpper();
 
@@ -687,10 +685,10 @@ namespace Quatevia.Lotas.Domaine
                 rsa.TypeSejour = ligneRSA.Substring(69, 1).ToUpper();
                 rsa.DureeSejour = UtilsLoTas.ConvertInteger(ligneRSA.Substring(70, 4));
                 rsa.NbSeances = UtilsLoTas.ConvertInteger(ligneRSA.Substring(88, 2), 1);
-                rsa.TopAdmissionMaisondeNaissance = ((ligneRSA.Substring(102, 1) == "1") ? true : false);
-                rsa.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? true : false);
-                rsa.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? true : false);
-                rsa.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? true : false);
+                rsa.TopAdmissionMaisondeNaissance = ligneRSA.Substring(102, 1) == "1";
+                rsa.TopRadiationPartielleAvastin = ligneRSA.Substring(103, 1) == "1";
+                rsa.TopRadiationPartielleAlimta = ligneRSA.Substring(104, 1) == "1";
+                rsa.TopGHSMinore = ligneRSA.Substring(106, 1) == "1";
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
                 int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 rsa.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));
@@ -863,7 +861,7 @@ namespace Quatevia.Lotas.Domaine
                 if (rsa.FinessGeo == sFinessGeo) return rsa;
                 else return null;
             }
-            catch (Exception ex)
+            catch
             {
                 return null;
             }
@@ -883,7 +881,6 @@ namespace Quatevia.Lotas.Domaine
                 Rsa224 rsa = new Rsa224();
 
                 rsa.IndexRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
-                int nindx = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
 
                 rsa.GhmGenrsa = ligneRSA.Substring(41, 6).ToUpper();
 
@@ -903,10 +900,10 @@ namespace Quatevia.Lotas.Domaine
                 rsa.TypeSejour = ligneRSA.Substring(69, 1).ToUpper();
                 rsa.DureeSejour = UtilsLoTas.ConvertInteger(ligneRSA.Substring(70, 4));
                 rsa.NbSeances = UtilsLoTas.ConvertInteger(ligneRSA.Substring(88, 2), 1);
-                rsa.TopAdmissionMaisondeNaissance = ((ligneRSA.Substring(102, 1) == "1") ? true : false);
-                rsa.TopRadiationPartielleAvastin = ((ligneRSA.Substring(103, 1) == "1") ? true : false);
-                rsa.TopRadiationPartielleAlimta = ((ligneRSA.Substring(104, 1) == "1") ? true : false);
-                rsa.TopGHSMinore = ((ligneRSA.Substring(106, 1) == "1") ? true : false);
+                rsa.TopAdmissionMaisondeNaissance = ligneRSA.Substring(102, 1) == "1";
+                rsa.TopRadiationPartielleAvastin = ligneRSA.Substring(103, 1) == "1";
+                rsa.TopRadiationPartielleAlimta = ligneRSA.Substring(104, 1) == "1";
+                rsa.TopGHSMinore = ligneRSA.Substring(106, 1) == "1";
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
                 int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
                 rsa.TypeDeGenerationAutomatiqueDuRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(132, 1));
@@ -1065,7 +1062,7 @@ namespace Quatevia.Lotas.Domaine
                 // the line.
                 return rsa;
             }
-            catch (Exception ex)
+            catch
             {
                 return null;
             }

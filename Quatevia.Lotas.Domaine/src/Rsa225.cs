@@ -248,7 +248,6 @@ namespace Quatevia.Lotas.Domaine
                 int idecData = 238;
                 Rsa225 obj = new Rsa225();
                 obj.IndexRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
-                int idxRsa = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
                 obj.GhmGenrsa = ligneRSA.Substring(41, 6).ToUpper();
                 obj.NbRum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2));
                 int nbrum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2));
@@ -266,10 +265,10 @@ namespace Quatevia.Lotas.Domaine
                 obj.DureeSejour = UtilsLoTas.ConvertInteger(ligneRSA.Substring(70, 4));
                 obj.NbSeances = UtilsLoTas.ConvertInteger(ligneRSA.Substring(88, 2), 1);
 
-                obj.TopAdmissionMaisondeNaissance = (ligneRSA.Substring(102, 1) == "1" ? true : false);  //5239 Ajout
-                obj.TopRadiationPartielleAvastin = (ligneRSA.Substring(103, 1) == "1" ? true : false);//Radiation partielle Avastin 5240
-                obj.TopRadiationPartielleAlimta = (ligneRSA.Substring(104, 1) == "1" ? true : false);//Radiation partielle Alimta
-                obj.TopGHSMinore = (ligneRSA.Substring(106, 1) == "1" ? true : false);//GHS minoré
+                obj.TopAdmissionMaisondeNaissance = ligneRSA.Substring(102, 1) == "1";  //5239 Ajout
+                obj.TopRadiationPartielleAvastin = ligneRSA.Substring(103, 1) == "1";//Radiation partielle Avastin 5240
+                obj.TopRadiationPartielleAlimta = ligneRSA.Substring(104, 1) == "1";//Radiation partielle Alimta
+                obj.TopGHSMinore = ligneRSA.Substring(106, 1) == "1";//GHS minoré
 
                 // nbumaut and nbum_agrege are one-digit counts. They shift every later offset, so
                 // they must be read before any variable-part offset is computed.
@@ -552,7 +551,6 @@ namespace Quatevia.Lotas.Domaine
                 int idecData = 238;
                 Rsa225 obj = new Rsa225();
                 obj.IndexRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
-                int idxRsa = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
                 obj.GhmGenrsa = ligneRSA.Substring(41, 6).ToUpper();
                 obj.NbRum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2));
                 int nbrum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2));
@@ -570,10 +568,10 @@ namespace Quatevia.Lotas.Domaine
                 obj.DureeSejour = UtilsLoTas.ConvertInteger(ligneRSA.Substring(70, 4));
                 obj.NbSeances = UtilsLoTas.ConvertInteger(ligneRSA.Substring(88, 2), 1);
 
-                obj.TopAdmissionMaisondeNaissance = (ligneRSA.Substring(102, 1) == "1" ? true : false);  //5239 Ajout
-                obj.TopRadiationPartielleAvastin = (ligneRSA.Substring(103, 1) == "1" ? true : false);//Radiation partielle Avastin 5240
-                obj.TopRadiationPartielleAlimta = (ligneRSA.Substring(104, 1) == "1" ? true : false);//Radiation partielle Alimta
-                obj.TopGHSMinore = (ligneRSA.Substring(106, 1) == "1" ? true : false);
+                obj.TopAdmissionMaisondeNaissance = ligneRSA.Substring(102, 1) == "1";  //5239 Ajout
+                obj.TopRadiationPartielleAvastin = ligneRSA.Substring(103, 1) == "1";//Radiation partielle Avastin 5240
+                obj.TopRadiationPartielleAlimta = ligneRSA.Substring(104, 1) == "1";//Radiation partielle Alimta
+                obj.TopGHSMinore = ligneRSA.Substring(106, 1) == "1";
 
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
                 int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
@@ -827,7 +825,6 @@ namespace Quatevia.Lotas.Domaine
                 int idecData = 238;
                 Rsa225 obj = new Rsa225();
                 obj.IndexRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
-                int idxRsa = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
                 obj.GhmGenrsa = ligneRSA.Substring(41, 6).ToUpper();
                 obj.NbRum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2));
                 int nbrum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2));
@@ -845,10 +842,10 @@ namespace Quatevia.Lotas.Domaine
                 obj.DureeSejour = UtilsLoTas.ConvertInteger(ligneRSA.Substring(70, 4));
                 obj.NbSeances = UtilsLoTas.ConvertInteger(ligneRSA.Substring(88, 2), 1);
 
-                obj.TopAdmissionMaisondeNaissance = (ligneRSA.Substring(102, 1) == "1" ? true : false);  //5239 Ajout
-                obj.TopRadiationPartielleAvastin = (ligneRSA.Substring(103, 1) == "1" ? true : false);//Radiation partielle Avastin 5240
-                obj.TopRadiationPartielleAlimta = (ligneRSA.Substring(104, 1) == "1" ? true : false);//Radiation partielle Alimta
-                obj.TopGHSMinore = (ligneRSA.Substring(106, 1) == "1" ? true : false);
+                obj.TopAdmissionMaisondeNaissance = ligneRSA.Substring(102, 1) == "1";  //5239 Ajout
+                obj.TopRadiationPartielleAvastin = ligneRSA.Substring(103, 1) == "1";//Radiation partielle Avastin 5240
+                obj.TopRadiationPartielleAlimta = ligneRSA.Substring(104, 1) == "1";//Radiation partielle Alimta
+                obj.TopGHSMinore = ligneRSA.Substring(106, 1) == "1";
 
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
                 int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));
@@ -1094,7 +1091,6 @@ namespace Quatevia.Lotas.Domaine
                 int idecData = 238;
                 Rsa225 obj = new Rsa225();
                 obj.IndexRSA = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
-                int idxRsa = UtilsLoTas.ConvertInteger(ligneRSA.Substring(12, 10));
                 obj.GhmGenrsa = ligneRSA.Substring(41, 6).ToUpper();
                 obj.NbRum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2));
                 int nbrum = UtilsLoTas.ConvertInteger(ligneRSA.Substring(50, 2));
@@ -1113,10 +1109,10 @@ namespace Quatevia.Lotas.Domaine
                 obj.DureeSejour = UtilsLoTas.ConvertInteger(ligneRSA.Substring(70, 4));
                 obj.NbSeances = UtilsLoTas.ConvertInteger(ligneRSA.Substring(88, 2), 1);
 
-                obj.TopAdmissionMaisondeNaissance = (ligneRSA.Substring(102, 1) == "1" ? true : false);  //5239 Ajout
-                obj.TopRadiationPartielleAvastin = (ligneRSA.Substring(103, 1) == "1" ? true : false);//Radiation partielle Avastin 5240
-                obj.TopRadiationPartielleAlimta = (ligneRSA.Substring(104, 1) == "1" ? true : false);//Radiation partielle Alimta
-                obj.TopGHSMinore = (ligneRSA.Substring(106, 1) == "1" ? true : false);//GHS minoré
+                obj.TopAdmissionMaisondeNaissance = ligneRSA.Substring(102, 1) == "1";  //5239 Ajout
+                obj.TopRadiationPartielleAvastin = ligneRSA.Substring(103, 1) == "1";//Radiation partielle Avastin 5240
+                obj.TopRadiationPartielleAlimta = ligneRSA.Substring(104, 1) == "1";//Radiation partielle Alimta
+                obj.TopGHSMinore = ligneRSA.Substring(106, 1) == "1";//GHS minoré
 
                 int nbumaut = UtilsLoTas.ConvertInteger(ligneRSA.Substring(108, 1));
                 int nbum_agrege = UtilsLoTas.ConvertInteger(ligneRSA.Substring(130, 1));

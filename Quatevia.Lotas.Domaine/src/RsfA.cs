@@ -105,7 +105,7 @@ namespace Quatevia.Lotas.Domaine
             {
                 if (lignersfb.Length == 116)//A
                 {
-                    if (lignersfb.Substring(10, 1).ToUpper().ToUpper().StartsWith("B"))
+                    if (lignersfb.Substring(10, 1).ToUpper().StartsWith("B"))
                     {
                         RsfB rsfb = new RsfB()
                         {
