@@ -385,11 +385,11 @@ namespace Quatevia.ControlFiness
                             if (!ValiderFiness(lstElts[9])) throw new Exception(CtrlFConstantes.C_MSG_NIVEAU_VIDE);
 
                             finessRef = new CtrlFiness(lstElts[0], lstElts[1], lstElts[2], lstElts[3], lstElts[4], lstElts[5], lstElts[6], lstElts[7], lstElts[8], lstElts[9], lstElts[10]);
-                            // This layout has no ACE or SMUR column, so both are forced to "1".
+                            // This layout has no ACE or SMUR column, so both are forced open.
                             // Lookups on Champ.McoAce or Champ.mco_smur therefore depend only on
                             // the other criteria for these rows.
-                            finessRef.Mco_Ace = "1";
-                            finessRef.Mco_Smur = "1";
+                            finessRef.Mco_Ace = CtrlFConstantes.C_FINESS_ENABLED;
+                            finessRef.Mco_Smur = CtrlFConstantes.C_FINESS_ENABLED;
 
                             break;
 
@@ -439,7 +439,7 @@ namespace Quatevia.ControlFiness
             }
             finally
             {
-                // Closing again after the explicit Close at 325 is harmless. It covers a failure
+                // Closing again after the explicit Close above is harmless. It covers a failure
                 // between opening the file and that first Close.
                 if (streamReader != null) streamReader.Close();
                 if (stringReader != null) stringReader.Close();
