@@ -32,13 +32,13 @@ namespace Quatevia.Lotas.Domaine
 
         public  override int  GetHashCode()
         {
-            int hashOBF = Finess == null ? 0 : Finess.GetHashCode();
+            int hashFiness = Finess == null ? 0 : Finess.GetHashCode();
             int hashNoFact = NoFacture == null ? 0 : NoFacture.GetHashCode();
             int hashNoSecu = NoSecu == null ? 0 : NoSecu.GetHashCode();
 
             // XOR of the three hashes, so swapped equal values in two fields give the same hash;
             // equality still separates them.
-            return hashOBF ^ hashNoFact ^ hashNoSecu;
+            return hashFiness ^ hashNoFact ^ hashNoSecu;
         }
         #endregion
 

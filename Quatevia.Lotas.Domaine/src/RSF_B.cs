@@ -27,11 +27,11 @@ namespace Quatevia.Lotas.Domaine
 
         public override int GetHashCode()
         {
-            int hashOBF = Finess == null ? 0 : Finess.GetHashCode();
+            int hashFiness = Finess == null ? 0 : Finess.GetHashCode();
             int hashNoFact = NoFacture == null ? 0 : NoFacture.GetHashCode();
             int hashNoSecu = NoSecu == null ? 0 : NoSecu.GetHashCode();
 
-            return hashOBF ^ hashNoFact ^ hashNoSecu;
+            return hashFiness ^ hashNoFact ^ hashNoSecu;
         }
         #endregion
 

@@ -45,16 +45,16 @@ namespace Quatevia.Lotas.Domaine
                 tra.NumeroRSS = lignetra.Substring(POSITION_NUMRSS, TAILLE_NUMRSS).Trim().PadLeft(20,'0');
                 tra.NumeroAdministratif = lignetra.Substring(POSITION_NUMADMSEJ, TAILLE_NUMADMSEJ);
 
-                string date = lignetra.Substring(POSITION_DATEENTREE, TAILLE_DATEENTREE);
+                string dateEntree = lignetra.Substring(POSITION_DATEENTREE, TAILLE_DATEENTREE);
                 // The 8-char date is read as ddMMyyyy and formatted as dd/MM/yyyy. Example:
                 // "05012016" gives "05/01/2016". The format is not checked.
-                tra.DateEntree = string.Format("{0}/{1}/{2}", date.Substring(0, 2), date.Substring(2,2), date.Substring(4,4));
+                tra.DateEntree = string.Format("{0}/{1}/{2}", dateEntree.Substring(0, 2), dateEntree.Substring(2,2), dateEntree.Substring(4,4));
                 // Fallbacks 13 and 2050 mark a month or year that cannot be read.
-                tra.MoisEntree =  UtilsLoTas.ConvertInteger(date.Substring(2, 2), 13);
-                tra.AnneeEntree = UtilsLoTas.ConvertInteger(date.Substring(4, 4), 2050);
+                tra.MoisEntree =  UtilsLoTas.ConvertInteger(dateEntree.Substring(2, 2), 13);
+                tra.AnneeEntree = UtilsLoTas.ConvertInteger(dateEntree.Substring(4, 4), 2050);
 
-                string date1 = lignetra.Substring(POSITION_DATESORTIE, TAILLE_DATESORTIE);
-                tra.DateSortie = string.Format("{0}/{1}/{2}", date1.Substring(0, 2), date1.Substring(2, 2), date1.Substring(4, 4));
+                string dateSortie = lignetra.Substring(POSITION_DATESORTIE, TAILLE_DATESORTIE);
+                tra.DateSortie = string.Format("{0}/{1}/{2}", dateSortie.Substring(0, 2), dateSortie.Substring(2, 2), dateSortie.Substring(4, 4));
 
                 return tra;
             }
