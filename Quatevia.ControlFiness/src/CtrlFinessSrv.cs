@@ -240,8 +240,6 @@ namespace Quatevia.ControlFiness
         private void NettoyerTableau(ref string[] lstElts, ref string chaine)
         {
             int index = 0;
-            string[] tablfinessTmp = null;
-            string element = null;
 
             try
             {
@@ -271,14 +269,12 @@ namespace Quatevia.ControlFiness
                 }
 
                 chaine = null;
-                tablfinessTmp = lstElts;
                 // Rebuilds "chaine" as the fields joined by "\n". Split always yields at least one
                 // element, so "chaine" is never null when the trailing "\n" is removed. For
                 // example, {"a","b"} gives "a\nb\n", then "a\nb".
-                for (int j = 0; j < tablfinessTmp.Length; j++)
+                for (int j = 0; j < lstElts.Length; j++)
                 {
-                    element = tablfinessTmp[j];
-                    chaine = chaine + element + "\n";
+                    chaine = chaine + lstElts[j] + "\n";
                 }
                 chaine = chaine.Remove(chaine.Length - 1, 1);
             }
